@@ -118,21 +118,23 @@ public class ControllerTests {
 		Controller controller = StartApp();
 		GUIScript gui = controller.GetComponent<GUIScript>();
 		controller.unlock = gui.restoreDialogOn = true;
+		void Submit() {
+			controller.SubmitReceiptAndroid("signature", allProduct, "{}");
+			Engine.RunFrames();
+		}
 		
 		UseServer(false);
-		controller.SubmitReceiptAndroid("signature", allProduct, "{}");
-		Engine.RunFrames();
+		Submit();
 		Assert.Contains("WWW Error", log.ToString());
 		
 		UseServer(true);
-		controller.SubmitReceiptAndroid("signature", allProduct, "{}");
-		Engine.RunFrames();
+		Submit();
+		Assert.Contains("Invalid receipt", log.ToString());
 		Assert.True(controller.unlock && gui.restoreDialogOn);
 		Assert.Equal(0, PlayerPrefs.GetInt("boughtAll"));
 		
 		AppVendorServer.receiptsValid = true;
-		controller.SubmitReceiptAndroid("signature", allProduct, "{}");
-		Engine.RunFrames();
+		Submit();
 		Assert.False(controller.unlock || gui.restoreDialogOn);
 		Assert.Equal(1, PlayerPrefs.GetInt("boughtAll"));
 	}
