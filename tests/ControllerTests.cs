@@ -140,10 +140,12 @@ public class ControllerTests {
 	}
 	
 	[Fact]
-	public void AnUnlockInTheUsLoadsTheUnlockedMenuAdInfo() {
+	public void AStartOrAnUnlockInTheUsLoadsTheUnlockedMenuAdInfo() {
 		CultureInfo.CurrentCulture = new CultureInfo("en-US");
 		Controller controller = StartApp();
 		GUIScript gui = controller.GetComponent<GUIScript>();
+		Assert.Equal(gui.mainMenuAdInfoUnlocked, gui.mainMenuAdInfoLink);
+		gui.mainMenuAdInfoLink = gui.mainMenuAdInfo = string.Empty;
 		Send(controller, "OnURLSchemeLaunch", "confirmed");
 		
 		Assert.Equal(gui.mainMenuAdInfoUnlocked, gui.mainMenuAdInfoLink);
